@@ -7,7 +7,7 @@ namespace fenbeRel
 {
     # region CryptoString
 
-    class CryptoString
+    partial class CryptoString
     {
         # region RC2
 
@@ -76,63 +76,6 @@ namespace fenbeRel
             catch
             {
                 return "";
-            }
-        }
-
-        #endregion
-
-        #region Rijndael/AES
-
-        public static string EncryptAES(string input, string key)
-        {
-            string retval = "";
-
-            try
-            {
-                RijndaelManaged rijndaelManaged = new RijndaelManaged();
-                rijndaelManaged.KeySize = 256;
-                rijndaelManaged.BlockSize = 128;
-                byte[] pwdBytes = Encoding.ASCII.GetBytes(key.PadRight(rijndaelManaged.KeySize / 8, ' '));
-                byte[] keyBytes = new byte[rijndaelManaged.KeySize / 8];
-                Array.Copy(pwdBytes, keyBytes, Math.Min(keyBytes.Length, pwdBytes.Length));
-                rijndaelManaged.Key = keyBytes;
-                rijndaelManaged.Mode = CipherMode.ECB;
-                ICryptoTransform transform = rijndaelManaged.CreateEncryptor();
-                byte[] inputBytes = Encoding.Unicode.GetBytes(input);
-                retval = Encoding.Unicode.GetString(transform.TransformFinalBlock(inputBytes, 0, inputBytes.Length));
-
-                return retval;
-            }
-            catch
-            {
-                return retval;
-            }
-        }
-
-        public static string DecryptAES(string input, string key)
-        {
-            string retval = "";
-
-            try
-            {
-                RijndaelManaged rijndaelManaged = new RijndaelManaged();
-                rijndaelManaged.KeySize = 256;
-                rijndaelManaged.BlockSize = 128;
-                byte[] pwdBytes = Encoding.ASCII.GetBytes(key.PadRight(rijndaelManaged.KeySize / 8, ' '));
-                byte[] keyBytes = new byte[rijndaelManaged.KeySize / 8];
-                Array.Copy(pwdBytes, keyBytes, Math.Min(keyBytes.Length, pwdBytes.Length));
-                rijndaelManaged.Key = keyBytes;
-                rijndaelManaged.Mode = CipherMode.ECB;
-
-                ICryptoTransform transform = rijndaelManaged.CreateDecryptor();
-                byte[] inputBytes = Encoding.Unicode.GetBytes(input);
-                retval = Encoding.Unicode.GetString(transform.TransformFinalBlock(inputBytes, 0, inputBytes.Length));
-
-                return retval;
-            }
-            catch
-            {
-                return retval;
             }
         }
 

@@ -4,7 +4,7 @@ using System.Text;
 
 namespace fenbeRel
 {
-    internal class CryptoString
+    internal partial class CryptoString
     {
         internal static string EncryptAES(string text, string password)
         {

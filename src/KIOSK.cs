@@ -448,7 +448,7 @@ namespace fenbeRel
             SqlConnection scn = m_objServis.Baglan(false);
             if (scn == null) return false;
 
-            Sonuc sonuc;
+            ResultInfo sonuc;
 
             HavuzSatisUretimPlanList lstUP = new HavuzSatisUretimPlanList();
             sonuc = lstUP.Load(scn, m_objServis.m_objTrn, "SatisDepoID=" + havuz.DepoID.ToString());

@@ -116,6 +116,7 @@ namespace fenbeRel
         internal static void KalemHesap(DataRow dr)
         {
             StokKalemHesap ktl = new StokKalemHesap(dr);
+            ktl.IskontoHesapla();
             dr["Tutar"] = ktl.TutarHesapla();
         }
 
