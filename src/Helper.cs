@@ -661,8 +661,6 @@ namespace fenbeRel
         {
             if (m_blnPUMA) return;
 
-            if (m_objScn != null) return;
-
             if (m_objTrn == null && trn != null)
             {
                 if (sonuc) trn.Commit();

@@ -505,16 +505,16 @@ namespace fenbeRel
 
                 if (uretimno < 0 || vardiyano < 0 || uretimno > 50 || vardiyano > 4) continue;
 
-                Uretim objUretim = new Uretim(m_objServis, havuz.Tarih, satisdepo.Kod, uretimno, vardiyano);
-                double uretilen = objUretim.Uretilen(uretimdepo.Kod, objRcete.Kod);
+                Uretim objUretim = new Uretim(m_objServis, havuz.Tarih, uretimdepo.Kod, uretimno, vardiyano);
+                double uretilen = objUretim.Uretilen(satisdepo.Kod, objRcete.Kod);
                 if (uretilen < 0) continue;
 
                 if (sil) uretilen -= stokhavuz.Miktar2;
                 else uretilen += stokhavuz.Miktar2;
 
-                if (!objUretim.Sil(uretimdepo.Kod, objRcete.Kod)) continue;
+                if (!objUretim.Sil(satisdepo.Kod, objRcete.Kod)) continue;
 
-                if (uretilen > 0 && !objUretim.Uret(objRcete.Kod, uretimdepo.Kod, uretilen, null, null)) continue;
+                if (uretilen > 0 && !objUretim.Uret(objRcete.Kod, satisdepo.Kod, uretilen, null, null)) continue;
             }
 
             m_objServis.m_objSonuc = m_objServis.Tamam();
@@ -710,7 +710,7 @@ namespace fenbeRel
             {
                 h.POSID = pos.ID;
                 h.EvrakTip = "POS";
-                h.EvrakTarih = h.Tarih.Date;
+                h.EvrakTarih = tarih.Date;
                 h.EvrakSNo = posfis;
             }
             h.Tarih = tarih.Date;
@@ -924,7 +924,7 @@ namespace fenbeRel
             if (scn == null) return false;
 
             StokKarti stok = StokBul(scn, m_objServis.m_objTrn, stokid, stokkod);
-            if (stok == null) return false;
+            if (stok == null && (stokid > 0 || stokkod != "")) return false;
 
             string k = "Gurup='KIOSK' and Kod='Satis' and Kaynak='" + m_objServis.m_strKaynak + "'";
             k += " and Barkod='" + b.Replace("'", "''") + "' and DepoID=" + m_objTezgahDepo.ID.ToString();
@@ -1152,11 +1152,11 @@ namespace fenbeRel
             CariKart cari = CariBul(cariid, carikod);
             bool val = false;
             if (cari == null)
-                val = KIOSKData_Onay(DepoTip(depo.Tip), m_objTezgahDepo.ID, 1330);
+                val = KIOSKData_Onay(DepoTip(depo.Tip), depo.ID, 1330);
             else
             {
                 if (cari.Tip == CariTipi.Personel || cari.Tip == CariTipi.Surucu)
-                    val = KIOSKData_Onay(DepoTip(depo.Tip), m_objTezgahDepo.ID, 1320);
+                    val = KIOSKData_Onay(DepoTip(depo.Tip), depo.ID, 1320);
             }
 
             if (!val)
@@ -1544,7 +1544,7 @@ namespace fenbeRel
             if (scn == null) return false;
 
             string k2 = "Gurup='" + "KIOSK" + "' and Kod='" + "SatisBarkodTahsilat" + "' and Kaynak='" + m_objServis.m_strKaynak + "'";
-            k2 += " and DepoID=" + m_objTezgahDepo.ID.ToString() + " and KIOSKID=" + ID.ToString() + " and CariID=" + m_objTezgahDepo.CariID.ToString();
+            k2 += " and DepoID=" + m_objTezgahDepo.ID.ToString() + " and KIOSKID=" + ID.ToString();
             k2 += " and Tarih='" + tarih.ToString("yyyy-MM-dd") + "' and convert(varchar,KayitZamani,20)='" + islemzamani.ToString("yyyy-MM-dd HH:mm:ss") + "'";
             if (pos == null)
                 k2 += " and POSID=0";
