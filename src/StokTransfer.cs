@@ -305,8 +305,8 @@ namespace fenbeRel
                 m_objServis.m_objSonuc = m_objServis.HataParametre();
                 return false;
             }
-            // HavuzEvrakSNo returns "!" for an unusable serial. Its result is put into the filter
-            // unquoted, so it must already be a valid SQL literal.
+            // HavuzEvrakSNo returns "!" for an unusable serial. Its result holds only letters,
+            // digits, spaces, '_' and '-', so it is quoted into the filter as it is.
             String strSeriNo = VeriAraclari.HavuzEvrakSNo(serino, true);
             if (strSeriNo == "!")
             {
@@ -344,7 +344,7 @@ namespace fenbeRel
             if (m_objKIOSK != null)
                 strGurup = "KIOSK";
             String whr = "Gurup='" + strGurup + "' and Kod='IrsaliyeSevk' and Kaynak='" + m_objServis.m_strKaynak + "'";
-            whr = whr + " and DepoID=" + objCikisDepo.ID.ToString() + " and EvrakTip='Irsaliye690' and EvrakSNo=" + strSeriNo;
+            whr = whr + " and DepoID=" + objCikisDepo.ID.ToString() + " and EvrakTip='Irsaliye690' and EvrakSNo='" + strSeriNo + "'";
             if (m_objKIOSK == null)
                 whr = whr + " and KIOSKID=0";
             else

@@ -26,12 +26,9 @@ namespace Entegrasyon.Tests
             db.Dispose();
         }
 
-        StokKalemTablo Kalem(string stok, double miktar, double fiyat, bool bayat = false)
+        StokKalemTablo Kalem(string stok, double miktar, double fiyat)
         {
-            StokKalemTablo t = new StokKalemTablo(servis.Ondalik);
-            t.Ekle("", 0, stok, stok, bayat, miktar, "AD", miktar, "AD", "", "", "", "");
-            t.Fiyat(stok, bayat, "AD", fiyat, true, 1);
-            return t;
+            return Veritabani.Kalem(servis, stok, miktar, fiyat);
         }
 
         static CariKalemTablo Odeme(CariKalemTablo.OdemeTipi tip, string hesap, double tutar)

@@ -70,8 +70,8 @@ namespace Entegrasyon.Tests
         {
             "TezgahDepo,1,4010,,0", "TezgahDepo,1,4030,,0", "TezgahDepo,1,1330,,0", "TezgahDepo,1,1320,,0",
             "TezgahDepo,1,5130,,0", "TezgahDepo,1,5120,,0", "TezgahDepo,1,1020,,0", "TezgahDepo,1,0,Kasa,1",
-            "TezgahDepo,1,1230,,0", "TezgahDepo,1,1110,GenelDepo,2", "TezgahDepo,1,1210,GenelDepo,2",
-            "TezgahDepo,1,3010,AracDepo,5", "TezgahDepo,1,3050,AracDepo,5", "GenelDepo,2,1330,,0"
+            "TezgahDepo,1,1230,,0", "TezgahDepo,1,1210,DagitimDepo,4", "TezgahDepo,1,3050,AracDepo,5",
+            "TezgahDepo,1,1210,AracDepo,5", "GenelDepo,2,1330,,0"
         };
 
         public static string KIOSKData(long kullaniciid, params string[] izinler)
@@ -118,6 +118,14 @@ insert into KIOSKTanim (Kod, Isim, Data) values ('K1', 'Kiosk 1', '" + KIOSKData
         public Servis Giris(string ad = "kasiyer", string sifre = "1234")
         {
             return new Servis("Data Source=" + Klasor, Firma, Yil, ad, sifre, "TEST");
+        }
+
+        public static StokKalemTablo Kalem(Servis servis, string stok, double miktar, double fiyat)
+        {
+            StokKalemTablo t = new StokKalemTablo(servis.Ondalik);
+            t.Ekle("", 0, stok, stok, false, miktar, "AD", miktar, "AD", "", "", "", "");
+            t.Fiyat(stok, false, "AD", fiyat, true, 1);
+            return t;
         }
 
         public void Dispose()
