@@ -232,7 +232,7 @@ namespace fenbeRel
                 return tablo;
             AracGuzergahList liste = new AracGuzergahList();
             // An empty filter loads every route, sorted by Kod.
-            liste.Load(scn, null, "","Kod");
+            liste.Load(scn, servis.m_objTrn, "","Kod");
             servis.BaglantiKapat(scn);
             foreach (AracGuzergah guzergah in liste)
             {
@@ -442,13 +442,13 @@ namespace fenbeRel
             CariKart cari = new CariKart(scn, servis.m_objTrn, ckod);
             if (cari.ID > 0)
             {
-                // With no date condition, every price of the account is a candidate. The Baslangic
-                // order lets the latest start win for each key.
+                // With no date condition, every price of the account is a candidate. The Tarih
+                // order lets the latest price win for each key.
                 string filter = "CariID=" + cari.ID;
-                sklSsf.Load(scn, servis.m_objTrn, filter, "Baslangic,Bitis");
+                sklSsf.Load(scn, servis.m_objTrn, filter, "Tarih");
                 if (sklSsf.Count > 0)
                 {
-                    string filtreSk = "ID in (select StokID from StokFiyat where " + filter + ")";
+                    string filtreSk = "ID in (select StokID from StokSonFiyat where " + filter + ")";
                     string siralaSk = "Kod";
                     sklSk.Load(scn, servis.m_objTrn, filtreSk, siralaSk);
                 }
@@ -531,8 +531,8 @@ namespace fenbeRel
             SqlConnection scn = servis.Baglan(false);
             if (scn == null)
                 return tablo;
-            // Same as DepoFiyatTablo, but without a date limit, so the latest price by Baslangic
-            // wins for each key.
+            // Same as DepoFiyatTablo, but without a date limit, so the latest price by Tarih wins
+            // for each key.
             StokDepo depo = new StokDepo(scn, servis.m_objTrn, dkod);
             CariKart cari = new CariKart();
             if (depo.CariID > 0)
@@ -540,10 +540,10 @@ namespace fenbeRel
             if (cari.ID > 0)
             {
                 string filter = "CariID=" + cari.ID + "";
-                sklSsf.Load(scn, servis.m_objTrn, filter, "Baslangic,Bitis");
+                sklSsf.Load(scn, servis.m_objTrn, filter, "Tarih");
                 if (sklSsf.Count > 0)
                 {
-                    string filtreSk = "ID in (select StokID from StokFiyat where " + filter + ")";
+                    string filtreSk = "ID in (select StokID from StokSonFiyat where " + filter + ")";
                     string siralaSk = "Kod";
                     sklSk.Load(scn, servis.m_objTrn, filtreSk, siralaSk);
                 }

@@ -51,7 +51,7 @@ namespace fenbeRel
             }
             foreach (DataColumn col in tablo.Columns)
             {
-                PropertyInfo inf = nesne.GetType().GetProperty(col.ColumnName);
+                PropertyInfo inf = nesne.GetType().GetProperty(col.ColumnName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                 if (inf != null && inf.CanRead)
                 {
                     try
@@ -149,7 +149,7 @@ namespace fenbeRel
                     }
                     if (!blnVar)
                     {
-                        stok.IslemGurubu = stokislem.Gurup;
+                        stok.IslemGurup = stokislem.Gurup;
                         Liste.Add(stok);
                     }
                 }

@@ -297,6 +297,9 @@ namespace fenbeRel
                                 objRslt.ToplamGiris += dblIade2;
                             else
                                 objRslt.ToplamCikis += dblMiktar2;
+                            if (Tarih.Date > objRslt.Tarih.Date)
+                                objRslt.Tarih = Tarih.Date;
+                            continue;
                         }
                         else
                         {

@@ -224,7 +224,7 @@ namespace fenbeRel
       set { m_lngMaliyetGurupID = value; }
     }
 
-    internal string IslemGurubu
+    internal string IslemGurup
     {
       get { return m_strIslemGurubu.Trim(); }
       set { m_strIslemGurubu = value.Trim(); }

@@ -208,8 +208,8 @@ namespace fenbeRel
         }
         #endregion
         /// <summary>
-        /// Convenience overload that opens its own connection, uses the service's current
-        /// transaction and closes the connection afterwards.
+        /// Convenience overload that takes the service's connection and current transaction and
+        /// closes the connection afterwards unless a session holds it.
         /// </summary>
         public DataTable GerekenTablo(string recetekod, double miktar, bool alternatif)
         #region Method_GerekenTablo
@@ -232,8 +232,7 @@ namespace fenbeRel
                                          recetekod,
                                          miktar,
                                          alternatif);
-            scn.Close();
-            scn.Dispose();
+            m_objServis.BaglantiKapat(scn);
             return tbl;
         }
         #endregion
@@ -266,7 +265,7 @@ namespace fenbeRel
             }
             #endregion
             StokKarti stk = new StokKarti();
-            ResultInfo rs = stk.Load(scn, m_objServis.m_objTrn, "ID=" + rct.StokID.ToString());
+            ResultInfo rs = stk.Load(scn, trn, "ID=" + rct.StokID.ToString());
             if (!rs.Success)
             {
                 m_objServis.m_objSonuc = m_objServis.HataParametre();
@@ -646,12 +645,12 @@ namespace fenbeRel
                     double frcn = Araclar.SayiYuvarla((double)rowt["GerekenFire"],
                                                       m_objServis.BirimOndalik(rowt["StokBirim"].ToString(), 2));
 
+                    StokKarti stkh = new StokKarti(scn, trn, rowt["StokKod"].ToString());
                     if (hrcn > 0.0)
                     {
-                        // Each ingredient is written under the finished product's stock card and
-                        // recipe, linked to the destination store. Waste goes under its own header
-                        // kind.
-                        rsc.Success = HarcananKayit(scn, trn, dst.ID, rct.ID, stk, bayat, hrcn, false);
+                        // Each ingredient is written under its own stock card and the recipe,
+                        // linked to the destination store. Waste goes under its own header kind.
+                        rsc.Success = HarcananKayit(scn, trn, dst.ID, rct.ID, stkh, bayat, hrcn, false);
                         if (!rsc.Success)
                         {
                             m_objServis.m_objSonuc = m_objServis.HataEntegrasyonStok();
@@ -660,7 +659,7 @@ namespace fenbeRel
                     }
                     if (frcn > 0.0)
                     {
-                        rsc.Success = HarcananKayit(scn, trn, dst.ID, rct.ID, stk, bayat, frcn, true);
+                        rsc.Success = HarcananKayit(scn, trn, dst.ID, rct.ID, stkh, bayat, frcn, true);
                         if (!rsc.Success)
                         {
                             m_objServis.m_objSonuc = m_objServis.HataEntegrasyonStok();
@@ -841,7 +840,7 @@ namespace fenbeRel
                                   "IslemID=" + isl.ID.ToString() +
                                   " and KarsiDepoID=" + dst.ID.ToString() +
                                   " and ReceteID=" + rct.ID.ToString(),
-                                  "");
+                                  "KalemNo desc");
                 if (!rsc.Success)
                     break;
                 foreach (HavuzStok hvz in stklst)
@@ -849,8 +848,8 @@ namespace fenbeRel
                     rsc = hvz.Delete(scn, trn);
                     if (!rsc.Success)
                         break;
-                    // Renumbering runs after each delete, so a later line in the same loaded list
-                    // may carry a stale KalemNo.
+                    // Renumbering runs after each delete. The lines are taken from the highest
+                    // KalemNo down, so the ones still to delete keep their numbers.
                     SqlCommand cmd1 = new SqlCommand("update HavuzStok set KalemNo=KalemNo-1 " +
                                                      "where IslemID=" + isl.ID.ToString() +
                                                      " and KalemNo>" + hvz.KalemNo.ToString(),
