@@ -15,8 +15,6 @@ namespace System.Data.SqlClient
         string m_strDatabase = "";
         internal SqliteConnection Inner;
 
-        public SqlConnection() { }
-
         public SqlConnection(string connectionString)
         {
             ConnectionString = connectionString;
