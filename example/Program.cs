@@ -22,6 +22,7 @@ class Program
         string klasor = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "entegrasyon-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(klasor);
         string firma = "puma_ORNEK_2026", merkez = "pumaMerkez";
+        foreach (string ad in new[] { merkez, firma }) new FileStream(Path.Combine(klasor, ad + ".db"), FileMode.CreateNew).Dispose();
         string[] ornek = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Ornek.sql")).Split("-- firma");
         SqlCalistir(klasor, merkez, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "db", "Merkez.sql")) + ornek[0]);
         SqlCalistir(klasor, firma, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "db", "Firma.sql")) + ornek[1]);

@@ -1,6 +1,7 @@
 // Stand-in for SQL Server's SqlConnection (System.Data.SqlClient), which can't be had here.
 // "Data Source" names the folder of the database files and "Initial Catalog" the database: the
-// file <Initial Catalog>.db in that folder, opened through Microsoft.Data.Sqlite.
+// file <Initial Catalog>.db in that folder, opened through Microsoft.Data.Sqlite. As on a server,
+// a database that doesn't exist isn't created: Open refuses it.
 using System.Data;
 using System.Data.Common;
 using System.IO;
@@ -40,6 +41,7 @@ namespace System.Data.SqlClient
                 Inner = new SqliteConnection(new SqliteConnectionStringBuilder
                 {
                     DataSource = Path.Combine(m_strFolder, m_strDatabase + ".db"),
+                    Mode = SqliteOpenMode.ReadWrite,
                     Pooling = false
                 }.ToString());
             }
@@ -52,7 +54,7 @@ namespace System.Data.SqlClient
 
         public override void Open()
         {
-            if (m_strDatabase == "" || !Directory.Exists(m_strFolder))
+            if (m_strDatabase == "" || !File.Exists(Path.Combine(m_strFolder, m_strDatabase + ".db")))
                 throw new SqlException("Cannot open database \"" + m_strDatabase + "\" in \"" + m_strFolder + "\".", null);
             try
             {

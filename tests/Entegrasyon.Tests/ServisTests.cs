@@ -41,6 +41,8 @@ namespace Entegrasyon.Tests
             Assert.Equal("Parametre", db.Giris("admin", "1234").Sonuc.HataKodu);
             Assert.Equal("Parametre", db.Giris("kasiyer", "").Sonuc.HataKodu);
             Assert.Equal("MSSQL", new Servis("Data Source=" + db.Klasor + "/yok", "TEST", 2026, "kasiyer", "1234", "TEST").Sonuc.HataKodu);
+            Assert.Equal("MSSQL", new Servis("Data Source=" + db.Klasor, "TEST", 2031, "kasiyer", "1234", "TEST").Sonuc.HataKodu);
+            Assert.False(System.IO.File.Exists(System.IO.Path.Combine(db.Klasor, "puma_TEST_2031.db")));
         }
 
         [Fact]

@@ -17,6 +17,7 @@ namespace Entegrasyon.Tests
         public Veritabani()
         {
             Directory.CreateDirectory(Klasor);
+            foreach (string ad in new[] { MerkezDB, FirmaDB }) new FileStream(Path.Combine(Klasor, ad + ".db"), FileMode.CreateNew).Dispose();
             Sql(MerkezDB, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "db", "Merkez.sql")));
             Sql(FirmaDB, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "db", "Firma.sql")));
         }
