@@ -54,7 +54,7 @@ namespace System.Data.SqlClient
 
         public override void Open()
         {
-            if (m_strDatabase == "" || !File.Exists(Path.Combine(m_strFolder, m_strDatabase + ".db")))
+            if (m_strDatabase == "" || !File.Exists(Inner.DataSource))
                 throw new SqlException("Cannot open database \"" + m_strDatabase + "\" in \"" + m_strFolder + "\".", null);
             try
             {
