@@ -256,7 +256,7 @@ namespace fenbeRel
 
           if (pr.VeriTipi == "Metin") { return pr.MetinDeger; }
           if (pr.VeriTipi.IndexOf("Sayi") >= 0) { return pr.SayisalDeger; }
-          if ((pr.VeriTipi.IndexOf("Tarih") >= 0) || (pr.VeriTipi.IndexOf("Saaat") >= 0)) { return pr.TarihSaatDeger; }
+          if ((pr.VeriTipi.IndexOf("Tarih") >= 0) || (pr.VeriTipi.IndexOf("Saat") >= 0)) { return pr.TarihSaatDeger; }
 
           return Varsayilan;
       }
@@ -270,7 +270,7 @@ namespace fenbeRel
           {
               if (pr.VeriTipi == "Metin") { return pr.MetinDeger; }
               if (pr.VeriTipi.IndexOf("Sayi")>=0) { return pr.SayisalDeger; }
-              if ((pr.VeriTipi.IndexOf("Tarih") >= 0) || (pr.VeriTipi.IndexOf("Saaat") >= 0)) { return pr.TarihSaatDeger; }
+              if ((pr.VeriTipi.IndexOf("Tarih") >= 0) || (pr.VeriTipi.IndexOf("Saat") >= 0)) { return pr.TarihSaatDeger; }
           }
 
           return Varsayilan;
@@ -359,7 +359,7 @@ namespace fenbeRel
          //creating columns in DataTaDataset
          foreach (System.Reflection.PropertyInfo propertyInfo in Nesne.GetType().GetProperties())
          {
-             dt.Columns.Add(propertyInfo.Name, propertyInfo.PropertyType);
+             dt.Columns.Add(propertyInfo.Name, Nullable.GetUnderlyingType(propertyInfo.PropertyType) ?? propertyInfo.PropertyType);
          }
          dt.AcceptChanges();
 
@@ -390,7 +390,7 @@ namespace fenbeRel
           //creating columns in DataTaDataset
           foreach (System.Reflection.PropertyInfo propertyInfo in NesneListe.ToArray()[0].GetType().GetProperties())
           {
-              dt.Columns.Add(propertyInfo.Name, propertyInfo.PropertyType);
+              dt.Columns.Add(propertyInfo.Name, Nullable.GetUnderlyingType(propertyInfo.PropertyType) ?? propertyInfo.PropertyType);
           }
           dt.AcceptChanges();
 
@@ -523,7 +523,7 @@ namespace fenbeRel
                   }
               }
           }
-          if (olusanSaha != "")
+          if (Satir != "")
           {
               Liste.Add(olusanSaha);
           }
@@ -571,7 +571,7 @@ namespace fenbeRel
           Hashtable Donen = new Hashtable();
           foreach (PropertyInfo propInfo in obj.GetType().GetProperties())
           {
-              if ((!propInfo.PropertyType.ToString().EndsWith("List"))&&(!propInfo.PropertyType.IsArray))// Sadece Liste olmayanlar
+              if ((!propInfo.PropertyType.Name.Split('`')[0].EndsWith("List"))&&(!propInfo.PropertyType.IsArray))// Sadece Liste olmayanlar
               {
                   if (propInfo.PropertyType.IsEnum)
                   {

@@ -592,10 +592,9 @@ namespace fenbeRel
 
         internal void BaglantiKapat(SqlConnection scn)
         {
-            if (m_blnPUMA) return;
-            if (m_objScn != null) return;
+            if (m_blnPUMA && scn == m_objScn) return;
+            if (m_objScn != null && scn == m_objScn) return;
             if (scn == null) return;
-            if (scn.Database == "pumaMerkez") return;
 
             scn.Close();
             scn.Dispose();
@@ -604,8 +603,8 @@ namespace fenbeRel
         public bool Baslat(bool blok)
         {
             if (!this.Kontrol()) return false;
-            if (m_objScn != null) return false;
             if (m_blnPUMA) return true;
+            if (m_objScn != null) return false;
 
             m_objScn = this.Baglan(false);
             if (m_objScn == null) return false;

@@ -292,6 +292,7 @@ namespace fenbeRel
             }
             oDr.Close();
             oDr.Dispose();
+            oDb.Dispose();
             return new ResultInfo(true, ocm, null);
         }
         

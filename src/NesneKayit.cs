@@ -116,6 +116,7 @@ namespace fenbeRel
             }
             dr.Close();
             dr.Dispose();
+            cmd.Dispose();
 
             return new ResultInfo(true, strData, null);
         }

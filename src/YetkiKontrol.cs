@@ -62,9 +62,9 @@ namespace fenbeRel
                 try
                 {
                     
-                    // The lookup covers only non-public members named exactly like the enum value,
-                    // e.g. "YeniKayit"; a public or absent property leaves access denied.
-                    PropertyInfo pInf = kY.GetType().GetProperty(Islem.ToString(), BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic);
+                    // The lookup covers public and non-public members named exactly like the enum
+                    // value, e.g. "YeniKayit"; an absent property leaves access denied.
+                    PropertyInfo pInf = kY.GetType().GetProperty(Islem.ToString(), BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
 
                     if (pInf != null)
                     {
@@ -101,11 +101,11 @@ namespace fenbeRel
                     {
                         // A missing property makes GetProperty return null, so GetValue throws and
                         // the catch denies access.
-                        x = Convert.ToBoolean(kY.GetType().GetProperty(Islem.ToString() + "Gecmis").GetValue(kY, null));
+                        x = Convert.ToBoolean(kY.GetType().GetProperty(Islem.ToString() + "Gecmis", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(kY, null));
                     }
                     else
                     {
-                        x = Convert.ToBoolean(kY.GetType().GetProperty(Islem.ToString()).GetValue(kY, null));
+                        x = Convert.ToBoolean(kY.GetType().GetProperty(Islem.ToString(), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(kY, null));
                     }
                 }
                 catch (Exception)

@@ -57,6 +57,7 @@ namespace Entegrasyon.Tests
                 Assert.True(servis.Sonuc.Tamam);
                 Assert.Equal(Veritabani.Firma, servis.Firma);
                 Assert.Equal(Veritabani.Yil, servis.Yil);
+                Assert.True(servis.Baslat(false));
 
                 KIOSK kiosk = new KIOSK(servis, "K1");
                 Assert.Equal("Kiosk", kiosk.Isim);
