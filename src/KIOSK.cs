@@ -452,14 +452,14 @@ namespace fenbeRel
 
             HavuzSatisUretimPlanList lstUP = new HavuzSatisUretimPlanList();
             sonuc = lstUP.Load(scn, m_objServis.m_objTrn, "SatisDepoID=" + havuz.DepoID.ToString());
-            if (!sonuc.Success) return false;
+            if (!sonuc.Success) { m_objServis.BaglantiKapat(scn); return false; }
 
-            if (lstUP.Count <= 0) return true;
+            if (lstUP.Count <= 0) { m_objServis.BaglantiKapat(scn); return true; }
 
             HavuzStokList lstH = new HavuzStokList();
             sonuc = lstH.Load(scn, m_objServis.m_objTrn, "IslemID=" + havuz.ID.ToString());
-            if (!sonuc.Success) return false;
-            if (lstH.Count <= 0) return true;
+            if (!sonuc.Success) { m_objServis.BaglantiKapat(scn); return false; }
+            if (lstH.Count <= 0) { m_objServis.BaglantiKapat(scn); return true; }
 
             foreach (HavuzStok stokhavuz in lstH)
             {
@@ -474,7 +474,7 @@ namespace fenbeRel
                 {
                     Recete _objRcete = new Recete();
                     sonuc = _objRcete.Load(scn, m_objServis.m_objTrn, "ID=" + _planhavuz.ReceteID.ToString());
-                    if (!sonuc.Success) return false;
+                    if (!sonuc.Success) { m_objServis.BaglantiKapat(scn); return false; }
                     if (stokhavuz.StokID == _objRcete.StokID)
                         if (planhavuz == null)
                         {
@@ -517,6 +517,7 @@ namespace fenbeRel
                 if (uretilen > 0 && !objUretim.Uret(objRcete.Kod, satisdepo.Kod, uretilen, null, null)) continue;
             }
 
+            m_objServis.BaglantiKapat(scn);
             m_objServis.m_objSonuc = m_objServis.Tamam();
             return true;
         }
@@ -924,7 +925,7 @@ namespace fenbeRel
             if (scn == null) return false;
 
             StokKarti stok = StokBul(scn, m_objServis.m_objTrn, stokid, stokkod);
-            if (stok == null && (stokid > 0 || stokkod != "")) return false;
+            if (stok == null && (stokid > 0 || stokkod != "")) { m_objServis.BaglantiKapat(scn); return false; }
 
             string k = "Gurup='KIOSK' and Kod='Satis' and Kaynak='" + m_objServis.m_strKaynak + "'";
             k += " and Barkod='" + b.Replace("'", "''") + "' and DepoID=" + m_objTezgahDepo.ID.ToString();
@@ -1351,11 +1352,13 @@ namespace fenbeRel
             DataTable tahsilat = tahsilatlar.Tablo();
             if (tahsilat == null)
             {
+                m_objServis.BaglantiKapat(scn);
                 m_objServis.m_objSonuc = m_objServis.HataParametre();
                 return false;
             }
             if (tahsilat.Rows.Count <= 0)
             {
+                m_objServis.BaglantiKapat(scn);
                 m_objServis.m_objSonuc = m_objServis.HataParametre();
                 return false;
             }
@@ -2395,12 +2398,13 @@ namespace fenbeRel
                         m_objServis.m_objSonuc = m_objServis.HataParametre();
                     }
                     if (!ri.Success) break;
+                    if (tablo.Columns[tslm] == null) tslm = sgn;
                     
                     foreach (DataRow dr in tablo.Rows)
                     {
-                        if (dr["StokID"] == DBNull.Value || dr["StokKod"] == DBNull.Value || dr[tslm] == DBNull.Value) continue;
+                        if ((tablo.Columns["StokID"] != null && dr["StokID"] == DBNull.Value) || dr["StokKod"] == DBNull.Value || dr[tslm] == DBNull.Value) continue;
 
-                        long stokid = (long)dr["StokID"];
+                        long stokid = (tablo.Columns["StokID"] != null ? (long)dr["StokID"] : 0);
                         string stokkod = dr["StokKod"].ToString().Trim();
 
                         if (stokid == 0 && stokkod == "") continue;
@@ -2449,7 +2453,7 @@ namespace fenbeRel
                         HavuzIslem havuz = new HavuzIslem();
                         if (!havuz.Load(scn, _sqltrn, k).Success)
                         {
-                            m_objServis.BaglantiKapat(scn);
+                            m_objServis.BlokBitir(scn, _sqltrn, false);
                             m_objServis.m_objSonuc = m_objServis.HataEntegrasyon();
                             return false;
                         }

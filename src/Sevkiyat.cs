@@ -118,7 +118,8 @@ namespace fenbeRel
 
         /// <summary>
         /// Records the delivered items as stock lines under one pooled document. The document is
-        /// keyed by source, date, run number, vehicle, route and dealer. It returns false and sets
+        /// keyed by source, date, run number, vehicle, route and dealer, with POSID=0 so card
+        /// payment documents are never taken. It returns false and sets
         /// m_objSonuc on an empty or missing item table. Items already on the document are skipped,
         /// so a repeated call adds only new stock codes.
         /// </summary>
@@ -152,7 +153,7 @@ namespace fenbeRel
             if (scn == null)
                 return false;
             //
-            if (!m_objServis.Yetki(scn, "EntSevkiyat", YetkiIslem.YeniKayit))
+            if (!m_objServis.Yetki(scn, "EntSevkiyat", YetkiIslem.YeniKayit) && !m_objServis.Yetki(scn, "EntSevkiyat", YetkiIslem.Degistirme))
             {
                 m_objServis.BaglantiKapat(scn);
                 m_objServis.m_objSonuc = m_objServis.HataYetki();
@@ -161,7 +162,7 @@ namespace fenbeRel
             //
             string strKosul = "Gurup='" + Sevkiyat.m_strGurup + "' and Kod='" + Sevkiyat.m_strKod + "' and Kaynak='" + m_objServis.m_strKaynak + "'";
             strKosul += " and Tarih='" + m_dtmTarih.ToString("yyyy-MM-dd") + "' and KayitNo=" + m_intSevkNo.ToString();
-            strKosul += " and DepoID=" + m_objArac.ID.ToString() + " and GuzergahID=" + m_objGuzergah.ID.ToString() + " and CariID=" + m_objBayi.ID.ToString();
+            strKosul += " and POSID=0 and DepoID=" + m_objArac.ID.ToString() + " and GuzergahID=" + m_objGuzergah.ID.ToString() + " and CariID=" + m_objBayi.ID.ToString();
             HavuzIslem objBelge = new HavuzIslem();
             if (!objBelge.Load(scn, m_objServis.m_objTrn, strKosul).Success)
             {
@@ -589,7 +590,7 @@ namespace fenbeRel
             //
             string strKosul = "Gurup='" + Sevkiyat.m_strGurup + "' and Kod='" + Sevkiyat.m_strKod + "' and Kaynak='" + m_objServis.m_strKaynak + "'";
             strKosul += " and Tarih='" + m_dtmTarih.ToString("yyyy-MM-dd") + "' and KayitNo=" + m_intSevkNo.ToString();
-            strKosul += " and DepoID=" + m_objArac.ID.ToString() + " and GuzergahID=" + m_objGuzergah.ID.ToString() + " and CariID=" + m_objBayi.ID.ToString();
+            strKosul += " and POSID=0 and DepoID=" + m_objArac.ID.ToString() + " and GuzergahID=" + m_objGuzergah.ID.ToString() + " and CariID=" + m_objBayi.ID.ToString();
             HavuzIslem objBelge = new HavuzIslem();
             if (!objBelge.Load(scn, m_objServis.m_objTrn, strKosul).Success)
             {
@@ -644,7 +645,8 @@ namespace fenbeRel
 
         /// <summary>
         /// Deletes the delivery document keyed as in BayiSevk. A missing document counts as
-        /// success, so repeated calls are harmless.
+        /// success, so repeated calls are harmless; each one after it deletes one card payment
+        /// document of the delivery.
         /// </summary>
         public bool BayiSevkSil()
         {
@@ -673,6 +675,9 @@ namespace fenbeRel
             string strKosul = "Gurup='" + Sevkiyat.m_strGurup + "' and Kod='" + Sevkiyat.m_strKod + "' and Kaynak='" + m_objServis.m_strKaynak + "'";
             strKosul += " and Tarih='" + m_dtmTarih.ToString("yyyy-MM-dd") + "' and KayitNo=" + m_intSevkNo.ToString();
             strKosul += " and DepoID=" + m_objArac.ID.ToString() + " and GuzergahID=" + m_objGuzergah.ID.ToString() + " and CariID=" + m_objBayi.ID.ToString();
+            // The delivery document (POSID=0) is taken first; once it is gone, each further call
+            // takes one card payment document of the delivery.
+            strKosul += " and POSID=(select min(POSID) from HavuzIslem where " + strKosul + ")";
             HavuzIslem objBelge = new HavuzIslem();
             if (!objBelge.Load(scn, m_objServis.m_objTrn, strKosul).Success)
             {

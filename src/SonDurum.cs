@@ -200,7 +200,7 @@ namespace fenbeRel
             string strStokKod = stokkod.Trim();
             string strDepoKod = depokod.Trim();
             //
-            if (servis == null || strStokKod == null || strDepoKod == "")
+            if (servis == null || strStokKod == "" || strDepoKod == "")
                 return null;
             //
             StokSonDurumData objRslt = new StokSonDurumData();

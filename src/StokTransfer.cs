@@ -168,6 +168,8 @@ namespace fenbeRel
                 // Apostrophes in the stock code are doubled so that a code like O'NEIL stays a
                 // single quoted literal inside the filter.
                 result = objKarti.Load(scn, trn, "Kod='" + row["StokKod"].ToString().Replace("'", "''") + "'");
+                if (objKarti.ID <= 0)
+                    result.Success = false;
                 if (!result.Success)
                     break;
                 HavuzStok objStok = StokKalemTablo.HavuzData(havuz, row, objKarti);
@@ -825,13 +827,13 @@ namespace fenbeRel
                     m_objServis.m_objSonuc = m_objServis.HataParametre();
                     return false;
                 }
-                // The delete uses the 1110 and 1210 approvals, not the 3010 and 3050 codes checked
-                // when the shipment was saved.
-                if (!(m_objKIOSKDepo.ID == m_objGirisDepo.ID && m_objKIOSK.KIOSKData_Onay(
-                    strCikisKIOSKTablo, objCikisDepo.ID, 1110,
+                // The delete uses the approvals checked when the shipment was saved: 3010 for a
+                // distribution point and 3050 for a counter.
+                if (!(objCikisDepo.Tip == StokDepo.DepoTipi.DagitimYeri && m_objKIOSK.KIOSKData_Onay(
+                    strCikisKIOSKTablo, objCikisDepo.ID, 3010,
                     strGirisKIOSKTablo, objGirisDepo.ID)) &&
-                    !(m_objKIOSKDepo.ID == m_objCikisDepo.ID && m_objKIOSK.KIOSKData_Onay(
-                    strCikisKIOSKTablo, objCikisDepo.ID, 1210,
+                    !(objCikisDepo.Tip == StokDepo.DepoTipi.Tezgah && m_objKIOSK.KIOSKData_Onay(
+                    strCikisKIOSKTablo, objCikisDepo.ID, 3050,
                     strGirisKIOSKTablo, objGirisDepo.ID)))
                 {
                     m_objServis.m_objSonuc = m_objServis.HataYetki();
@@ -854,10 +856,11 @@ namespace fenbeRel
             String strKod = "AracSevk";
             if (m_objKIOSK != null)
                 strGurup = "KIOSK";
-            // This filter has no KayitZamani or counter-depot condition. It matches by source,
-            // exit depot, date, shipment number and kiosk only.
+            // This filter has no KayitZamani condition. It matches by source, exit depot, date,
+            // shipment number, vehicle and kiosk.
             String whr = "Gurup='" + strGurup + "' and Kod='" + strKod + "' and Kaynak='" + m_objServis.m_strKaynak + "'";
             whr = whr + " and DepoID=" + objCikisDepo.ID.ToString() + " and Tarih='" + m_dtmTarih.ToString("yyyy-MM-dd") + "' and KayitNo=" + sevkno.ToString();
+            whr = whr + " and exists (select top 1 * from HavuzStok where HavuzIslem.ID=HavuzStok.IslemID and KarsiDepoID=" + objGirisDepo.ID.ToString() + ")";
             if (m_objKIOSK == null)
                 whr = whr + " and KIOSKID=0";
             else

@@ -143,7 +143,7 @@ namespace fenbeRel
                     // Two recipe lines with the same stock and stale flag merge into one row, and
                     // their amounts add up. Stale and fresh use of the same stock stay as separate
                     // rows.
-                    string flt = "StokKod='" + stk.Kod + "'";
+                    string flt = "StokKod='" + stk.Kod.Replace("'", "''") + "'";
                     if (rcetbgr.BayatStok)
                         flt += " and Bayat=1";
                     else
@@ -987,6 +987,7 @@ namespace fenbeRel
                 foreach (HavuzStok hvz in lsts)
                     dbl += hvz.Miktar2;
             }
+            m_objServis.BaglantiKapat(scn);
             if (!rsc.Success)
             {
                 m_objServis.m_objSonuc = new Sonuc(false, "", "");

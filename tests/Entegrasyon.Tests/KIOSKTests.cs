@@ -105,6 +105,8 @@ namespace Entegrasyon.Tests
 
             Assert.True(kiosk.SatisFisSil(Tarih, "FIS1"));
             Assert.Equal(0L, db.Say("HavuzIslem") + db.Say("HavuzStok"));
+            Assert.False(kiosk.SatisFisSil(Tarih, "FIS1", 0, "YOK"));
+            Assert.Equal(0, db.AcikDosya());
         }
 
         [Fact]
@@ -194,6 +196,9 @@ namespace Entegrasyon.Tests
             DataRow simit = okunan.Select("StokKod='SIMIT'")[0];
             Assert.Equal(2.0, (double)simit["Bayatlayan"]);
             Assert.Equal(5.0, (double)simit["KalanTaze"]);
+            okunan.Columns["Bayatlayan"].ColumnName = "IBX_Kalan";
+            Assert.True(kiosk.DepoKontrol(Tarih, "TEZGAH", okunan), servis.Sonuc.HataMesaj);
+            Assert.Equal(1L, db.Say("HavuzStok", "StokKod='SIMIT' and Miktar2=2 and IslemID=(select ID from HavuzIslem where Kod='KDK_IBX_Kalan')"));
 
             Assert.True(kiosk.DepoKontrolSil(Tarih, "TEZGAH"));
             Assert.Equal(0L, db.Say("HavuzIslem") + db.Say("HavuzStok"));
@@ -257,6 +262,7 @@ insert into HavuzSatisUretimPlan (SatisDepoID, UretimDepoID, ReceteID, UretimNo,
             Assert.Equal(13.0, uretim.Uretilen("TEZGAH", "R-EKMEK"));
             Assert.True(kiosk.SatisSil(Tarih, Zaman, "", 0, "", false, 0));
             Assert.Equal(10.0, uretim.Uretilen("TEZGAH", "R-EKMEK"));
+            Assert.Equal(0, db.AcikDosya());
         }
     }
 }

@@ -82,6 +82,11 @@ insert into AracGuzergahDetay (GuzergahID, SiraNo, Bolge, CariID, Mesafe) values
             Assert.True(Transfer("ARAC", "DAGITIM", false).AracSevk(1, Kalem("EKMEK", 20)), servis.Sonuc.HataMesaj);
             Assert.Equal(1L, db.Say("HavuzIslem", "Gurup='StokTransfer' and Kod='AracSevk' and KayitNo=1 and DepoID=4"));
             Assert.Equal(1L, db.Say("HavuzStok", "StokKod='EKMEK' and KarsiDepoID=5 and Miktar2=20"));
+            db.Sql(Veritabani.FirmaDB, "insert into StokDepo (Kod, Tip, Isim, CariID, Aktif) values ('ARAC2', 30, 'Arac 2', 5, 1);");
+            Assert.True(Transfer("DAGITIM", "ARAC2", false).AracSevk(1, Kalem("SIMIT", 5)), servis.Sonuc.HataMesaj);
+            Assert.True(Transfer("DAGITIM", "ARAC2", false).AracSevkSil(1));
+            Assert.Equal(1L, db.Say("HavuzStok", "StokKod='EKMEK' and KarsiDepoID=5"));
+            Assert.Equal(1L, db.Say("HavuzStok"));
             Assert.True(Transfer("DAGITIM", "ARAC", false).AracSevkSil(1));
             Assert.Equal(0L, Bos());
 
@@ -107,6 +112,8 @@ insert into AracGuzergahDetay (GuzergahID, SiraNo, Bolge, CariID, Mesafe) values
             kalemler.Ekle("", 0, "YOK", "Yok", false, 1, "AD", 1, "AD", "", "", "", "");
             Assert.False(Transfer("DAGITIM", "ARAC", false).AracSevk(1, kalemler));
             Assert.Equal("EntegrasyonStok", servis.Sonuc.HataKodu);
+            Assert.False(Transfer("GENEL", "DAGITIM", false).Transfer(1, kalemler));
+            Assert.Equal("EntegrasyonStok", servis.Sonuc.HataKodu);
             Assert.Equal(0L, Bos());
         }
 
@@ -114,12 +121,12 @@ insert into AracGuzergahDetay (GuzergahID, SiraNo, Bolge, CariID, Mesafe) values
         public void BayiSevkiyatiKaydedilirVeSilinir()
         {
             Sevkiyat sevkiyat = new Sevkiyat(servis, "ARAC", Tarih, 1, "SURUCU", "G1", "BAYI");
+            Assert.True(sevkiyat.BayiPOSTahsilat(1, 40));
             Assert.False(sevkiyat.BayiIrsaliye("A1", Zaman));
             Assert.Equal("Entegrasyon", servis.Sonuc.HataKodu);
 
             Assert.True(sevkiyat.BayiSevk(Kalem("EKMEK", 10)), servis.Sonuc.HataMesaj);
             Assert.True(sevkiyat.BayiNakitTahsilat(60, "M-1"));
-            Assert.True(sevkiyat.BayiPOSTahsilat(1, 40));
             Assert.True(sevkiyat.BayiIrsaliye("A1", Zaman, "ETTN-1"));
             Assert.Equal(1L, db.Say("HavuzIslem", "Gurup='Arac' and Kod='Sevkiyat' and POSID=0 and DepoID=5 and GuzergahID=1 and CariID=6 and MakbuzSNo='M-1' and EvrakTip='Irsaliye' and EvrakSNo='A1' and ETTN='ETTN-1'"));
             Assert.Equal(1L, db.Say("HavuzStok", "StokKod='EKMEK' and Miktar2=10"));
@@ -127,6 +134,7 @@ insert into AracGuzergahDetay (GuzergahID, SiraNo, Bolge, CariID, Mesafe) values
             Assert.Equal(1L, db.Say("HavuzCari", "OdemeTipi=120 and KarsiCariID=2 and Tutar=40"));
 
             Assert.True(sevkiyat.BayiSevkSil());
+            Assert.Equal(1L, db.Say("HavuzIslem", "POSID=1"));
             Assert.True(sevkiyat.BayiSevkSil());
             Assert.Equal(0L, Bos());
         }

@@ -72,7 +72,7 @@ namespace Entegrasyon.Tests
             "TezgahDepo,1,4010,,0", "TezgahDepo,1,4030,,0", "TezgahDepo,1,1330,,0", "TezgahDepo,1,1320,,0",
             "TezgahDepo,1,5130,,0", "TezgahDepo,1,5120,,0", "TezgahDepo,1,1020,,0", "TezgahDepo,1,0,Kasa,1",
             "TezgahDepo,1,1230,,0", "TezgahDepo,1,1210,DagitimDepo,4", "TezgahDepo,1,3050,AracDepo,5",
-            "TezgahDepo,1,1210,AracDepo,5", "GenelDepo,2,1330,,0"
+            "GenelDepo,2,1330,,0"
         };
 
         public static string KIOSKData(long kullaniciid, params string[] izinler)
@@ -127,6 +127,18 @@ insert into KIOSKTanim (Kod, Isim, Data) values ('K1', 'Kiosk 1', '" + KIOSKData
             t.Ekle("", 0, stok, stok, false, miktar, "AD", miktar, "AD", "", "", "", "");
             t.Fiyat(stok, false, "AD", fiyat, true, 1);
             return t;
+        }
+
+        // How many handles this process holds on the folder's database files: a connection left
+        // open keeps one.
+        public int AcikDosya()
+        {
+            int n = 0;
+            foreach (string fd in Directory.GetFiles("/proc/self/fd"))
+            {
+                try { if ((new FileInfo(fd).LinkTarget ?? "").StartsWith(Klasor)) n++; } catch (IOException) { }
+            }
+            return n;
         }
 
         public void Dispose()
