@@ -177,9 +177,9 @@ namespace fenbeRel
 			sda.Dispose();
 			object occ;
 			occ = null;
-			// A new identity is read back only when the route had no ID yet. @@IDENTITY is the
+			// A new identity is read back only after an insert. @@IDENTITY is the
 			// last identity made on this connection in any scope.
-			if (m_lngID == 0)
+			if (!blnUpdate)
 			{
 				SqlCommand scd = new SqlCommand("select @@IDENTITY", scn, trn);
 				try

@@ -222,9 +222,9 @@ namespace fenbeRel
             string oaciklama = aciklama.Trim();
             string okodlar = kodlar.Trim();
             // Every field must match exactly after trimming, so lines that differ only in
-            // description or codes stay separate.
-            string filter = "OdemeTip=" + (int)tip + " and OdemeBilgi='" + oodemebilgi + "'";
-            filter += " and KasaBanka='" + oacikhesap + "' and Aciklama='" + oaciklama + "' and Kodlar='" + okodlar + "'";
+            // description or codes stay separate. Single quotes are doubled inside the filter.
+            string filter = "OdemeTip=" + (int)tip + " and OdemeBilgi='" + oodemebilgi.Replace("'", "''") + "'";
+            filter += " and KasaBanka='" + oacikhesap.Replace("'", "''") + "' and Aciklama='" + oaciklama.Replace("'", "''") + "' and Kodlar='" + okodlar.Replace("'", "''") + "'";
             DataRow[] rows = m_datKalem.Select(filter);
             if (rows.Length > 0)
                 return (int)rows[0]["KalemNo"];
@@ -304,7 +304,7 @@ namespace fenbeRel
             DataRow[] rows = m_datKalem.Select("KalemNo=" + kalemno);
             foreach (DataRow row in rows)
             {
-                row["Tutar"] = (double)row["Tutar"] + otutar;
+                row["Tutar"] = Araclar.SayiYuvarla((double)row["Tutar"] + otutar, 2);
                 row.AcceptChanges();
             }
         }
@@ -357,7 +357,7 @@ namespace fenbeRel
             DataRow row = rows[0];
             // For example, 20 minus 20 reaches 0 and the line is deleted, which renumbers the
             // lines after it. Going below zero also deletes the line.
-            row["Tutar"] = (double)row["Tutar"] - dTutar;
+            row["Tutar"] = Araclar.SayiYuvarla((double)row["Tutar"] - dTutar, 2);
             if ((double)row["Tutar"] <= 0)
                 Sil(kalemno);
             else

@@ -454,9 +454,9 @@ namespace fenbeRel
             //
             object ret_val;
             ret_val = null;
-            // A zero ID after the write means the row got its key from an identity column, so the
-            // key is read back inside the same transaction; a caller-supplied ID skips this query.
-            if (this.m_lngID == 0)
+            // An inserted row got its key from an identity column, so the key is read back inside
+            // the same transaction; an update keeps the object's own ID.
+            if (!update_mode)
             {
                 // @@IDENTITY returns the last identity value made in this session from any table,
                 // including one written by a trigger, not only from this insert.

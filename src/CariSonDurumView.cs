@@ -210,10 +210,10 @@ namespace fenbeRel
 		{
 			string strResultCode = "";
 			bool blnAlreadyExists = false;
-			// The key is matched as in Load, with Tarih passed as a string cut to whole seconds.
+			// The key is matched as in Load, with Tarih passed as the date itself, as it is stored.
 			SqlDataAdapter da = new SqlDataAdapter("select * from CariSonDurumView where CariID=@CariID and Tarih=@Tarih and ParaBirimi=@ParaBirimi", scn);
 			da.SelectCommand.Parameters.AddWithValue("@CariID", m_lngCariID);
-			da.SelectCommand.Parameters.AddWithValue("@Tarih", m_dtmTarih.ToString("yyyy-MM-dd HH:mm:ss"));
+			da.SelectCommand.Parameters.AddWithValue("@Tarih", m_dtmTarih);
 			da.SelectCommand.Parameters.AddWithValue("@ParaBirimi", m_strParaBirimi);
 			// The builder derives the insert and update commands from this select, so the view
 			// must return its key columns. Without them GetUpdateCommand throws
@@ -305,7 +305,7 @@ namespace fenbeRel
 			int n = 0;
 			SqlCommand cmd = new SqlCommand("delete from CariSonDurumView where CariID=@CariID and Tarih=@Tarih and ParaBirimi=@ParaBirimi", scn, trn);
 			cmd.Parameters.AddWithValue("@CariID", m_lngCariID);
-			cmd.Parameters.AddWithValue("@Tarih", m_dtmTarih.ToString("yyyy-MM-dd HH:mm:ss"));
+			cmd.Parameters.AddWithValue("@Tarih", m_dtmTarih);
 			cmd.Parameters.AddWithValue("@ParaBirimi", m_strParaBirimi);
 			try 
 			{

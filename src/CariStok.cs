@@ -131,8 +131,8 @@ namespace fenbeRel
                 return;
             // This matches the row key described for CariFiyatTabloBos. A price that differs only
             // by unit, process type, term, currency or stale flag gets its own row.
-            string filter = "StokKod='" + stok.Kod + "' and StokBirim='" + sf.StokBirim + "' and IslemTipi='" + sf.IslemTipi + "'";
-            filter += " and VadeGun=" + sf.VadeGun + " and ParaBirimi='" + sf.ParaBirimi + "'";
+            string filter = "StokKod='" + stok.Kod.Replace("'", "''") + "' and StokBirim='" + sf.StokBirim.Replace("'", "''") + "' and IslemTipi='" + sf.IslemTipi + "'";
+            filter += " and VadeGun=" + sf.VadeGun + " and ParaBirimi='" + sf.ParaBirimi.Replace("'", "''") + "'";
             if (sf.BayatStok)
                 filter += " and Bayat=1";
             else
@@ -154,6 +154,7 @@ namespace fenbeRel
                 DataRow row = tablo.NewRow();
                 row["StokTip"] = stok.Tip.ToString();
                 row["StokKod"] = stok.Kod;
+                row["StokIsim"] = stok.Isim;
                 row["StokBirim"] = sf.StokBirim;
                 // When the account sets no VAT rule and there is no stock-card rule, the price is
                 // treated as VAT-exclusive.
@@ -181,8 +182,8 @@ namespace fenbeRel
                 return;
             // Same key rule as the StokFiyat overload, except that the date comes from Tarih
             // rather than Baslangic.
-            string filter = "StokKod='" + stok.Kod + "' and StokBirim='" + sf.StokBirim + "' and IslemTipi='" + sf.IslemTipi + "'";
-            filter += " and VadeGun=" + sf.VadeGun + " and ParaBirimi='" + sf.ParaBirimi + "'";
+            string filter = "StokKod='" + stok.Kod.Replace("'", "''") + "' and StokBirim='" + sf.StokBirim.Replace("'", "''") + "' and IslemTipi='" + sf.IslemTipi + "'";
+            filter += " and VadeGun=" + sf.VadeGun + " and ParaBirimi='" + sf.ParaBirimi.Replace("'", "''") + "'";
             if (sf.BayatStok)
                 filter += " and Bayat=1";
             else
@@ -200,6 +201,7 @@ namespace fenbeRel
                 DataRow row = tablo.NewRow();
                 row["StokTip"] = stok.Tip.ToString();
                 row["StokKod"] = stok.Kod;
+                row["StokIsim"] = stok.Isim;
                 row["StokBirim"] = sf.StokBirim;
                 row["KDVDahil"] = KDVDahil(cari, stok, false);
                 row["KDVYuzde"] = KDVYuzde(cari, stok);

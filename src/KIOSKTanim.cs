@@ -190,7 +190,7 @@ namespace fenbeRel
             adp.Dispose();
 
             object objID = null;
-            if (m_lngID == 0)
+            if (!blnUpdate)
             {
                 SqlCommand cmd = new SqlCommand("select @@IDENTITY", scn, trn);
                 try

@@ -301,9 +301,9 @@ namespace fenbeRel
             oDataTable.Dispose();
             oCommandBuilder.Dispose();
             oDataAdapter.Dispose();
-            // For an object whose ID is still 0, the identity value from this session is read back
-            // through the same connection and transaction.
-            if ((m_lngID == 0L))
+            // After an insert, the identity value from this session is read back through the same
+            // connection and transaction.
+            if ((bEdit == false))
             {
                 oDb = new SqlCommand("select @@IDENTITY", scn, trn);
                 try
@@ -371,14 +371,14 @@ namespace fenbeRel
                     oDb.Dispose();
                     return lCount;
                 }
-                oDb.CommandText = (("if exists (select top 1 * from HavuzCari where DepoID=" + (m_lngID.ToString() + ") select 1 else select 0;")));
+                oDb.CommandText = (("if exists (select top 1 * from HavuzCari where MasrafMerkeziID=" + (m_lngID.ToString() + ") select 1 else select 0;")));
                 lCount = (lCount + System.Convert.ToInt64(oDb.ExecuteScalar()));
                 if ((lCount > 0L))
                 {
                     oDb.Dispose();
                     return lCount;
                 }
-                oDb.CommandText = (("if exists (select top 1 * from HavuzStok where KarsiDepoID=" + (m_lngID.ToString() + ") select 1 else select 0;")));
+                oDb.CommandText = (("if exists (select top 1 * from HavuzCari where MasrafID=" + (m_lngID.ToString() + ") select 1 else select 0;")));
                 lCount = (lCount + System.Convert.ToInt64(oDb.ExecuteScalar()));
             }
             catch (Exception)

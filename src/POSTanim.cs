@@ -309,6 +309,7 @@ namespace fenbeRel
             }
             srd.Close();
             srd.Dispose();
+            cmd.Dispose();
             return new ResultInfo(true, strKod, null);
         }
 

@@ -214,7 +214,7 @@ namespace fenbeRel
             // The change log entry needs this row's ID. @@IDENTITY gives the last identity value
             // generated on this connection in any scope, or NULL if there is none. NULL leaves ID
             // at 0, and Save then ends with "0 ID".
-            if (m_lngID == 0)
+            if (!blnUpdateMode)
             {
                 SqlCommand cmd = new SqlCommand("select @@IDENTITY", scn, trn);
                 try

@@ -140,6 +140,7 @@ namespace fenbeRel
 
             sdr.Close();
             sdr.Dispose();
+            scmd.Dispose();
 
             // This runs even when no row was found. Init's zeros then make Degisken true. For
             // example, Carpan 12 with Bolen 0 gives true. With Bolen 1 the stored value is kept.

@@ -150,6 +150,7 @@ namespace fenbeRel
 			}
 			sdr.Close();
 			sdr.Dispose();
+			scmd.Dispose();
 
 			return new ResultInfo(true, strMsg, null);
 		}
@@ -222,9 +223,9 @@ namespace fenbeRel
 			sda.Dispose();
 
 			Object objExecRslt=null;
-			// An ID of zero marks a new record; its ID is read back after the insert on the same
-			// connection and transaction.
-			if(m_lngID==0)
+			// A new record's ID is read back after the insert on the same connection and
+			// transaction.
+			if(!blnIsExist)
 			{
 				SqlCommand scmd=new SqlCommand("select @@IDENTITY", scn, trn);
 				try

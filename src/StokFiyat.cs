@@ -307,9 +307,9 @@ namespace fenbeRel
 			Boolean 			blnLabel = false;
 			String				strSQL;
 			
-			// This key matches the one used by Load and Delete. Unit and currency go in as
-			// parameters; numbers and dates are inlined.
-			strSQL = "select * from StokFiyat where IslemTipi=" + ((int) m_objIslemTipi).ToString() + " and ListeNo=" + m_intListeNo.ToString() + " and VadeGun=" + m_intVadeGun.ToString() + " and CariID=" + m_lngCariID.ToString() + " and StokID=" + m_lngStokID.ToString() + " and StokBirim=@StokBirim and Baslangic='" + m_dtmBaslangic.ToString("yyyy-MM-dd HH:mm:ss") + "' and Bitis='" + m_dtmBitis.ToString("yyyy-MM-dd HH:mm:ss") + "' and ParaBirimi=@ParaBirimi";
+			// This key matches the one used by Delete. Unit, currency and dates go in as
+			// parameters; numbers are inlined.
+			strSQL = "select * from StokFiyat where IslemTipi=" + ((int) m_objIslemTipi).ToString() + " and ListeNo=" + m_intListeNo.ToString() + " and VadeGun=" + m_intVadeGun.ToString() + " and CariID=" + m_lngCariID.ToString() + " and StokID=" + m_lngStokID.ToString() + " and StokBirim=@StokBirim and Baslangic=@Baslangic and Bitis=@Bitis and ParaBirimi=@ParaBirimi";
 			if (m_blnBayatStok)
 				strSQL = strSQL + " and BayatStok=1";
 			else
@@ -319,6 +319,8 @@ namespace fenbeRel
 			// so each one is given trn below before it is used.
 			SqlDataAdapter da = new SqlDataAdapter(strSQL, scn);
 			da.SelectCommand.Parameters.AddWithValue("@StokBirim", m_strStokBirim);
+			da.SelectCommand.Parameters.AddWithValue("@Baslangic", m_dtmBaslangic);
+			da.SelectCommand.Parameters.AddWithValue("@Bitis", m_dtmBitis);
 			da.SelectCommand.Parameters.AddWithValue("@ParaBirimi", m_strParaBirimi);
 			SqlCommandBuilder cb = new SqlCommandBuilder(da);
 			da.SelectCommand.Transaction = trn;
@@ -418,13 +420,15 @@ namespace fenbeRel
 				return new ResultInfo(false, "SistemKilit", null);
 
 			String strSQL;
-			strSQL = "delete from StokFiyat where IslemTipi=" + ((int) m_objIslemTipi).ToString() + " and ListeNo=" + m_intListeNo.ToString() + " and VadeGun=" + m_intVadeGun.ToString() + " and CariID=" + m_lngCariID.ToString() + " and StokID=" + m_lngStokID.ToString() + " and StokBirim=@StokBirim and Baslangic='" + m_dtmBaslangic.ToString("yyyy-MM-dd HH:mm:ss") + "' and Bitis='" + m_dtmBitis.ToString("yyyy-MM-dd HH:mm:ss") + "' and ParaBirimi=@ParaBirimi";
+			strSQL = "delete from StokFiyat where IslemTipi=" + ((int) m_objIslemTipi).ToString() + " and ListeNo=" + m_intListeNo.ToString() + " and VadeGun=" + m_intVadeGun.ToString() + " and CariID=" + m_lngCariID.ToString() + " and StokID=" + m_lngStokID.ToString() + " and StokBirim=@StokBirim and Baslangic=@Baslangic and Bitis=@Bitis and ParaBirimi=@ParaBirimi";
 			if (m_blnBayatStok)
 				strSQL = strSQL + " and BayatStok=1";
 			else
 				strSQL = strSQL + " and BayatStok=0";
 			SqlCommand cmd = new SqlCommand(strSQL, scn, trn);
 			cmd.Parameters.AddWithValue("@StokBirim", m_strStokBirim);
+			cmd.Parameters.AddWithValue("@Baslangic", m_dtmBaslangic);
+			cmd.Parameters.AddWithValue("@Bitis", m_dtmBitis);
 			cmd.Parameters.AddWithValue("@ParaBirimi", m_strParaBirimi);
 			try
 			{

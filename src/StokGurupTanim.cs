@@ -215,10 +215,10 @@ namespace fenbeRel
 			cb.Dispose();
 			da.Dispose();
 			objResult = null;
-			// ID is read back only when it is still 0, which is after an insert by an object that
-			// was never loaded. If ID stays 0, failure "0 ID" is returned even though the row is
-			// already written inside trn.
-			if (m_lngID == 0)
+			// ID is read back only after an insert. An update by an object that was never loaded
+			// keeps ID 0, and failure "0 ID" is returned even though the row is already written
+			// inside trn.
+			if (!blnLabel)
 			{
 				SqlCommand cmd = new SqlCommand("select @@IDENTITY", scn, trn);
 				try

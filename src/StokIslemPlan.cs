@@ -202,6 +202,7 @@ namespace fenbeRel
 
 			dr.Close();
 			dr.Dispose();
+			cmd.Dispose();
 			return new ResultInfo(true, strResultCode, null);
 		}
 

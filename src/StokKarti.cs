@@ -572,9 +572,9 @@ namespace fenbeRel
 
       objID = null;
 
-      // A new card with ID 0 takes its identity value from the insert. If the ID is still 0 after
-      // that, the save is reported as failed with "0 ID".
-      if (m_lngID == 0)
+      // A new card takes its identity value from the insert. If the ID is still 0 after that, the
+      // save is reported as failed with "0 ID".
+      if (!edit)
       {
         //get new ID
         SqlCommand cmd = new SqlCommand("select @@IDENTITY", scn, trn);

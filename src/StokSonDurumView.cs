@@ -240,13 +240,13 @@ namespace fenbeRel
 		{
 			string strResultCode = "";
 			bool blnAlreadyExists = false;
-			// The key is matched as in Load, with Tarih passed as a string cut to whole seconds
-			// and BayatStok passed as a bool parameter.
+			// The key is matched as in Load, with Tarih passed as the date itself, as it is
+			// stored, and BayatStok passed as a bool parameter.
 			SqlDataAdapter da = new SqlDataAdapter("select * from StokSonDurumView where StokID=@StokID and BayatStok=@BayatStok and DepoID=@DepoID and Tarih=@Tarih", scn);
 			da.SelectCommand.Parameters.AddWithValue("@StokID", m_lngStokID);
 			da.SelectCommand.Parameters.AddWithValue("@BayatStok", m_blnBayatStok);
 			da.SelectCommand.Parameters.AddWithValue("@DepoID", m_lngDepoID);
-			da.SelectCommand.Parameters.AddWithValue("@Tarih", m_dtmTarih.ToString("yyyy-MM-dd HH:mm:ss"));
+			da.SelectCommand.Parameters.AddWithValue("@Tarih", m_dtmTarih);
 			// The builder derives the insert and update commands from this select, so the view
 			// must return its key columns. Without them GetUpdateCommand throws
 			// InvalidOperationException.
@@ -342,7 +342,7 @@ namespace fenbeRel
 			cmd.Parameters.AddWithValue("@StokID", m_lngStokID);
 			cmd.Parameters.AddWithValue("@BayatStok", m_blnBayatStok);
 			cmd.Parameters.AddWithValue("@DepoID", m_lngDepoID);
-			cmd.Parameters.AddWithValue("@Tarih", m_dtmTarih.ToString("yyyy-MM-dd HH:mm:ss"));
+			cmd.Parameters.AddWithValue("@Tarih", m_dtmTarih);
 			try 
 			{
 				// The affected row count is returned as the result code. Zero rows still counts as

@@ -87,6 +87,11 @@ namespace Entegrasyon.Tests
             Assert.Single(t.Tablo().Rows);
             Assert.Equal(7.0, t.ToplamTutar(), 2);
             Assert.Equal(1, t.KalemNo(CariKalemTablo.OdemeTipi.AcikHesap, "", "", "", ""));
+
+            Assert.Equal(2, t.Ekle(CariKalemTablo.OdemeTipi.Nakit, 0, "KASA", "", "O'Neil", "", 0.1));
+            Assert.Equal(2, t.Ekle(CariKalemTablo.OdemeTipi.Nakit, 0, "KASA", "", "O'Neil", "", 0.2));
+            Assert.Equal(2, t.Cikar(CariKalemTablo.OdemeTipi.Nakit, "KASA", "", "O'Neil", "", 0.3));
+            Assert.Single(t.Tablo().Rows);
         }
     }
 }
