@@ -153,7 +153,7 @@ namespace fenbeRel
             if (scn == null)
                 return false;
             //
-            if (!m_objServis.Yetki(scn, "EntSevkiyat", YetkiIslem.YeniKayit) && !m_objServis.Yetki(scn, "EntSevkiyat", YetkiIslem.Degistirme))
+            if (!m_objServis.Yetki(scn, "EntSevkiyat", YetkiIslem.YeniKayit))
             {
                 m_objServis.BaglantiKapat(scn);
                 m_objServis.m_objSonuc = m_objServis.HataYetki();
