@@ -592,8 +592,7 @@ namespace fenbeRel
 
         internal void BaglantiKapat(SqlConnection scn)
         {
-            if (m_blnPUMA && scn == m_objScn) return;
-            if (m_objScn != null && scn == m_objScn) return;
+            if (scn == m_objScn) return;
             if (scn == null) return;
 
             scn.Close();
